@@ -877,7 +877,7 @@ namespace Map
 					return;
 				}
 				//Read .dbf file
-				sFileName = txtFile.Text.ToLower().Replace( ".shp", ".dbf");
+				sFileName = Path.ChangeExtension(txtFile.Text, ".dbf");
 				try
 				{
 					this.m_DataTable = GetDataTable(sFileName);
@@ -1884,7 +1884,7 @@ namespace Map
 				txtHtmlFile.Text = openFileDialog1.FileName;
 				string sHtml = Utility.GetTextFile(txtHtmlFile.Text);
 				txtImageFileName3.Text = this.FindImage( sHtml);
-				CopyImageToTempPath(txtImageFileName3.Text);
+				CopyImageToTempPath(Path.Combine(Path.GetDirectoryName(txtHtmlFile.Text), txtImageFileName3.Text));
 				ReadImageMap( sHtml);
 				PreviewMap();
 			}
@@ -2157,7 +2157,7 @@ namespace Map
                 FileInfo fXml = new FileInfo(txtXmlFile.Text);
                 string sName = openFileDialog1.FileName.ToLower();
                 // make path relative
-                string sPath = fXml.DirectoryName.ToLower() + @"\";
+                string sPath = fXml.DirectoryName.ToLower() + Path.DirectorySeparatorChar;
                 sName = sName.Replace(sPath, "");
                 sName = sName.Replace("\\","/");
                 txtMapAction.Text = sName;
