@@ -13,14 +13,6 @@ namespace AxSHDocVw
 {
 	public class DWebBrowserEvents2_CommandStateChangeEvent
 	{
-		public int command;
-		public bool enable;
-
-		public DWebBrowserEvents2_CommandStateChangeEvent(int command, bool enable)
-		{
-			this.command = command;
-			this.enable = enable;
-		}
 	}
 
 	public delegate void DWebBrowserEvents2_CommandStateChangeEventHandler(object sender, DWebBrowserEvents2_CommandStateChangeEvent e);
@@ -53,13 +45,13 @@ namespace AxSHDocVw
 			m_oDocument = new mshtml.HTMLDocumentClass(this);
 		}
 		/// <summary>
-		/// Raised after a script has run in the document.
+		/// Raises CommandStateChange; the document calls it after a script has run.
 		/// </summary>
 		public void RaiseCommandStateChange()
 		{
 			if (CommandStateChange != null)
 			{
-				CommandStateChange(this, new DWebBrowserEvents2_CommandStateChangeEvent(-1, true));
+				CommandStateChange(this, new DWebBrowserEvents2_CommandStateChangeEvent());
 			}
 		}
 	}
