@@ -1883,8 +1883,9 @@ namespace Map
 			{
 				txtHtmlFile.Text = openFileDialog1.FileName;
 				string sHtml = Utility.GetTextFile(txtHtmlFile.Text);
-				txtImageFileName3.Text = this.FindImage( sHtml);
-				CopyImageToTempPath(Path.Combine(Path.GetDirectoryName(txtHtmlFile.Text), txtImageFileName3.Text));
+				string sImgSrc = this.FindImage( sHtml);
+				txtImageFileName3.Text = Path.GetFileName(sImgSrc);
+				CopyImageToTempPath(Path.Combine(Path.GetDirectoryName(txtHtmlFile.Text), sImgSrc));
 				ReadImageMap( sHtml);
 				PreviewMap();
 			}

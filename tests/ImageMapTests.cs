@@ -10,19 +10,19 @@ namespace Map.Tests
 {
 	public class ImageMapTests
 	{
-		private const string m_sPage = "<html><body>\n<img src=\"us.gif\" usemap=\"#states\">\n<map name=\"states\">\n"
+		private const string m_sPage = "<html><body>\n<img src=\"img/us.gif\" usemap=\"#states\">\n<map name=\"states\">\n"
 			+ "<area shape=\"poly\" coords=\"10,10,50,10,50,40\" alt=\"Texas\" href=\"tx.htm\">\n"
 			+ "<area shape=\"poly\" coords=\"60,10,90,10,90,40\" title=\"Ohio\" href=\"oh.htm\">\n"
 			+ "<area shape=\"rect\" coords=\"0,0,5,5\" alt=\"Box\" href=\"box.htm\">\n"
 			+ "<area shape=\"default\" nohref=\"nohref\">\n</map></body></html>";
 
 		/// <summary>
-		/// The page and its image in a folder of their own, opened while the working folder is
+		/// The page, with its image in its img folder, opened while the working folder is
 		/// elsewhere.
 		/// </summary>
 		private static void OpenFile(Driver d)
 		{
-			File.WriteAllBytes(d.File("Pages/us.gif"), Driver.m_Image);
+			File.WriteAllBytes(d.File("Pages/img/us.gif"), Driver.m_Image);
 			Environment.CurrentDirectory = d.m_sDir;
 			d.Tab(3);
 			d.Click("btnHtmlFile_Click", d.File("Pages/states.htm", m_sPage));
@@ -109,7 +109,7 @@ namespace Map.Tests
 			{
 				d.Tab(3);
 				d.Click("btnHtmlFile_Click", d.File("Pages/states.htm", m_sPage));
-				Assert.Equal("Image file does not exist: " + d.File("Pages/us.gif"), d.m_Messages[0]);
+				Assert.Equal("Image file does not exist: " + d.File("Pages/img/us.gif"), d.m_Messages[0]);
 				Assert.Equal("", d.TempMap().SelectSingleNode("//root/image").InnerText);
 			}
 		}
