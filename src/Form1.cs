@@ -1125,10 +1125,10 @@ namespace Map
 					iPrevY = coordsp[1];
 					int iNextX = coordsn[0];
 					int iNextY = coordsn[1];
-					float num3 = Math.Abs(x2 - iNextX);
-					float num4 = Math.Abs(y2 - iNextY);
-					float num5 = Math.Abs(iPrevX - iNextX);
-					float num6 = Math.Abs(iPrevY - iNextY);
+					float num3 = x2 - iNextX;
+					float num4 = y2 - iNextY;
+					float num5 = iPrevX - iNextX;
+					float num6 = iPrevY - iNextY;
 					num1 = num5 == 0 ? float.MaxValue : num6 / num5;
 					num2 = num3 == 0 ? float.MaxValue : num4 / num3;
 					if (num1 == num2)
@@ -1324,13 +1324,13 @@ namespace Map
 					iPrevY = coordsp[1];
 					int iNextX = coordsn[0];
 					int iNextY = coordsn[1];
-					float num5 = Math.Abs(x2 - iNextX);
-					float num6 = Math.Abs(y2 - iNextY);
-					float num7 = Math.Abs(iPrevX - iNextX);
-					float num8 = Math.Abs(iPrevY - iNextY);
-					// Absolute slopes are compared, with float.MaxValue standing for a vertical
-					// step. For prev (0,0), current (1,1) and next (2,2) both are 1, so the
-					// current point is left out.
+					float num5 = x2 - iNextX;
+					float num6 = y2 - iNextY;
+					float num7 = iPrevX - iNextX;
+					float num8 = iPrevY - iNextY;
+					// Signed slopes to the next point are compared, with float.MaxValue standing
+					// for a vertical step. For prev (0,0), current (1,1) and next (2,2) both are
+					// 1, so the current point is left out.
 					num2 = num7 == 0 ? float.MaxValue : num8 / num7;
 					num3 = num5 == 0 ? float.MaxValue : num6 / num5;
 					if (num2 == num3)
@@ -1381,8 +1381,8 @@ namespace Map
         #region Url file functions
 
 		/// <summary>
-		/// On a failed request the exception message is returned in place of page text. Later
-		/// parsing then finds no map and no image.
+		/// On a failed request the exception message is shown and "" is returned in place of page
+		/// text. Later parsing then finds no map and no image.
 		/// </summary>
 		private string GetPage( string sURL)
 		{
@@ -1394,7 +1394,8 @@ namespace Map
             }
             catch (Exception ex)
 			{
-				return ex.Message;
+				MessageBox.Show( ex.Message + "; " + sURL);
+				return "";
 			}
 			StreamReader reader = new StreamReader(response.GetResponseStream());
 			string sResponse = reader.ReadToEnd();
@@ -1443,20 +1444,16 @@ namespace Map
 			return sUrl;
 		}
 		/// <summary>
-		/// Keeps only the last segment of src and puts it after the page URL's folder. A page
-		/// "x/maps/us.htm" with src "img/us.gif" gives "x/maps/us.gif". Returns "" when the page
-		/// URL has no slash.
+		/// Resolves src against the page URL as a browser does. A page "http://x/maps/us.htm" with
+		/// src "img/us.gif" gives "http://x/maps/img/us.gif". Returns "" when the page URL has no
+		/// slash.
 		/// </summary>
 		private string GetImageUrl( string sUrl, string sFileName)
 		{
 			int pos = -1;
-			string sBaseUrl = "";
 			pos = sUrl.LastIndexOf( "/");
-			if (pos != -1) sBaseUrl = sUrl.Substring(0, pos);
-			else return "";
-			pos = sFileName.LastIndexOf( "/");
-			if (pos != -1) sFileName = sFileName.Substring(pos+1);
-			return sBaseUrl + "/" + sFileName;
+			if (pos == -1) return "";
+			return new Uri(new Uri(sUrl), sFileName).AbsoluteUri;
 		}
 		private void OpenUrlFile()
 		{
@@ -1470,8 +1467,7 @@ namespace Map
 				txtImageFileName2.Text = GetFileNameFromUrl( sImgSrc);
 				// Download the image file
 				string sImgUrl = GetImageUrl( txtURL.Text, sImgSrc);
-				// The extension is taken as the last three characters of the file name.
-				string sExt = txtImageFileName2.Text.Substring(txtImageFileName2.Text.Length - 3);
+				string sExt = Path.GetExtension(txtImageFileName2.Text).TrimStart('.');
 				try
 				{
 					DownloadImage( sImgUrl, sExt);
@@ -1502,14 +1498,15 @@ namespace Map
 		private string FindImage(string sHtml)
 		{
 			sHtml = sHtml.ToLower();
-			int n1=0, n2=0;
+			int n1=-4, n2=0;
 			string sImgTag;
 			for (int i=0; i<10000; i++)
 			{
 				n1 = sHtml.IndexOf( "<img", n1 + 4);
 				if (n1 == -1) break;
 				n2 = sHtml.IndexOf( ">", n1 + 4);
-				sImgTag = sHtml.Substring( n1+4, n2 - n1);
+				if (n2 == -1) break;
+				sImgTag = sHtml.Substring( n1+4, n2 - n1 - 4);
 				if (sImgTag.IndexOf( "usemap") != -1)
 				{
 					return Utility.GetInnerText( sImgTag, "src");
@@ -1567,12 +1564,17 @@ namespace Map
 
 		private void SaveXmlFile()
 		{
+			if (m_XmlFilePath == "")
+			{
+				MessageBox.Show( "There is no map to save.");
+				return;
+			}
 			saveFileDialog1.Filter = "xml files (*.xml)|*.xml|All files (*.*)|*.*" ;
 			saveFileDialog1.FilterIndex = 1;
 			saveFileDialog1.InitialDirectory = Utility.GetAppPath() + "\\xml";
-			saveFileDialog1.ShowDialog();
+			DialogResult oResult = saveFileDialog1.ShowDialog();
 			string sSaveAsFilePath = saveFileDialog1.FileName;
-			if (sSaveAsFilePath == "")
+			if (oResult == DialogResult.Cancel || sSaveAsFilePath == "")
 			{
 				return;
 			}
@@ -1799,6 +1801,9 @@ namespace Map
 				txtXmlFile.Text = openFileDialog1.FileName;
 				FileInfo f = new FileInfo(txtXmlFile.Text);
 				m_XmlFilePath = GetTempFileName("xml");
+				m_ImgFilePath = "";
+				m_oDoc = null;
+				m_iEntityId = -1;
 				f.CopyTo(m_XmlFilePath, true);
 				string sXml = Utility.GetTextFile(txtXmlFile.Text);
 				txtImageFileName0.Text = Utility.RetriveNodeText( sXml, "<image>", "</image>");
@@ -1817,8 +1822,8 @@ namespace Map
 			CopyImageToTempPath( sPath);
 		}
 		/// <summary>
-		/// A missing image only shows a message and leaves m_ImgFilePath as it was. The extension
-		/// is the last three characters of the path.
+		/// A missing image only shows a message and leaves m_ImgFilePath as it was. The temp copy
+		/// keeps the extension of the path.
 		/// </summary>
 		private void CopyImageToTempPath( string sFilePath)
 		{
@@ -1828,7 +1833,7 @@ namespace Map
 				MessageBox.Show( "Image file does not exist: " + sFilePath);
 				return;
 			}
-			string sExt = sFilePath.Substring(sFilePath.Length-3);
+			string sExt = Path.GetExtension(sFilePath).TrimStart('.');
 			m_ImgFilePath = GetTempFileName(sExt);
 			fImg.CopyTo(m_ImgFilePath, true);
 		}
@@ -1885,6 +1890,7 @@ namespace Map
 				string sHtml = Utility.GetTextFile(txtHtmlFile.Text);
 				string sImgSrc = this.FindImage( sHtml);
 				txtImageFileName3.Text = Path.GetFileName(sImgSrc);
+				m_ImgFilePath = "";
 				CopyImageToTempPath(Path.Combine(Path.GetDirectoryName(txtHtmlFile.Text), sImgSrc));
 				ReadImageMap( sHtml);
 				PreviewMap();
@@ -2052,8 +2058,8 @@ namespace Map
 
         /// <summary>
         /// i is the zero-based position of the entity among //root/entity in the temp XML. The
-        /// document is loaded once and kept until ResetApp. If loading fails it stays null, so the
-        /// next click tries again.
+        /// document is loaded once and kept until ResetApp or until another XML file is opened. If
+        /// loading fails it stays null, so the next click tries again.
         /// </summary>
         private void ReadXmlEntity(int i)
         {

@@ -73,7 +73,7 @@ namespace Map.Tests
 					for (int i = 0; i < 2; i++)
 					{
 						HttpListenerContext oContext = oServer.GetContext();
-						byte[] oBody = oContext.Request.Url.AbsolutePath.EndsWith(".gif") ? Driver.m_Image : System.Text.Encoding.ASCII.GetBytes(m_sPage);
+						byte[] oBody = oContext.Request.Url.AbsolutePath == "/maps/img/us.gif" ? Driver.m_Image : System.Text.Encoding.ASCII.GetBytes(m_sPage);
 						oContext.Response.OutputStream.Write(oBody, 0, oBody.Length);
 						oContext.Response.Close();
 					}
@@ -91,6 +91,9 @@ namespace Map.Tests
 		{
 			using (Driver d = new Driver())
 			{
+				d.Click("txtHtmlSave_Click");
+				Assert.Equal("There is no map to save.", Assert.Single(d.m_Messages));
+				d.m_Messages.Clear();
 				OpenFile(d);
 				string sSaved = d.File("Out/saved.xml");
 				d.Click("txtHtmlSave_Click", sSaved);
@@ -99,6 +102,10 @@ namespace Map.Tests
 				Assert.Equal("us.gif", oSaved.SelectSingleNode("//root/image").InnerText);
 				Assert.Equal(2, oSaved.SelectNodes("//root/entity").Count);
 				Assert.Equal(Driver.m_Image, File.ReadAllBytes(d.File("Out/us.gif")));
+
+				File.Delete(sSaved);
+				d.Click("txtHtmlSave_Click");
+				Assert.False(File.Exists(sSaved));
 			}
 		}
 
@@ -107,9 +114,10 @@ namespace Map.Tests
 		{
 			using (Driver d = new Driver())
 			{
-				d.Tab(3);
-				d.Click("btnHtmlFile_Click", d.File("Pages/states.htm", m_sPage));
-				Assert.Equal("Image file does not exist: " + d.File("Pages/img/us.gif"), d.m_Messages[0]);
+				OpenFile(d);
+				File.Delete(d.File("Pages/img/us.gif"));
+				d.Click("btnHtmlFile_Click", d.File("Pages/states.htm"));
+				Assert.Contains("Image file does not exist: " + d.File("Pages/img/us.gif"), d.m_Messages.ToArray());
 				Assert.Equal("", d.TempMap().SelectSingleNode("//root/image").InnerText);
 			}
 		}

@@ -39,6 +39,12 @@ namespace Map.Tests
 				Assert.Equal(Driver.m_Image, File.ReadAllBytes(d.Get<string>("m_ImgFilePath")));
 				Assert.Contains("MapViewer.htm?map=file://" + d.Get<string>("m_XmlFilePath"), d.Text("axWebBrowser1"));
 
+				d.Click("btnOpenXmlFile_Click", d.File("Maps/gone.xml", m_sMap.Replace("us.gif", "gone.gif")));
+				Assert.StartsWith("Image file does not exist: ", (string)Assert.Single(d.m_Messages));
+				Assert.Equal("", TempImage(d));
+				d.m_Messages.Clear();
+				Open(d);
+
 				File.WriteAllText(d.File("Other/ca.gif"), "ca");
 				d.Click("btnOpenXmlFileImg_Click", d.File("Other/ca.gif"), DialogResult.Yes);
 				Assert.StartsWith("Copy file to ", (string)Assert.Single(d.m_Messages));
@@ -69,6 +75,11 @@ namespace Map.Tests
 				d.Click("txtPolyName_Leave");
 				Assert.Equal("Ohio State", d.TempMap().SelectNodes("//root/entity")[1]["name"].InnerText);
 				Assert.Equal(m_sMap, File.ReadAllText(sMap));
+
+				d.Click("btnOpenXmlFile_Click", d.File("Maps/west.xml", m_sMap.Replace("Texas", "Utah")));
+				oDocument = (mshtml.IHTMLDocument2)d.Get<AxSHDocVw.AxWebBrowser>("axWebBrowser1").Document;
+				oDocument.parentWindow.execScript("idEntityId.innerHTML = '0'; idDataReady.innerHTML = '1';", "JavaScript");
+				Assert.Equal("Utah", d.Text("txtPolyName"));
 			}
 		}
 
