@@ -1498,6 +1498,7 @@ namespace Map
 		private string FindImage(string sHtml)
 		{
 			sHtml = sHtml.ToLower();
+			// n1 starts at -4 so the first search for "<img" begins at the page's first character.
 			int n1=-4, n2=0;
 			string sImgTag;
 			for (int i=0; i<10000; i++)
