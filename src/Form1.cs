@@ -1093,8 +1093,8 @@ namespace Map
 
 			bool bReject = true;
 			string sPath = "";
-			float num1 = 0;
-			float num2 = 0;
+			float fPrevSlope = 0;
+			float fSlope = 0;
 			int iPrevX = -100;
 			int iPrevY = -100;
 			ArrayList lstPoints = new ArrayList();
@@ -1113,7 +1113,7 @@ namespace Map
 			}
 			for (int i=0; i < lstPoints.Count; i++)
 			{
-				bool bStrtStp = false;
+				bool bStraight = false;
 				int[] coords = (int[])lstPoints[i];
 				int x2 = coords[0];
 				int y2 = coords[1];
@@ -1125,18 +1125,18 @@ namespace Map
 					iPrevY = coordsp[1];
 					int iNextX = coordsn[0];
 					int iNextY = coordsn[1];
-					float num3 = x2 - iNextX;
-					float num4 = y2 - iNextY;
-					float num5 = iPrevX - iNextX;
-					float num6 = iPrevY - iNextY;
-					num1 = num5 == 0 ? float.MaxValue : num6 / num5;
-					num2 = num3 == 0 ? float.MaxValue : num4 / num3;
-					if (num1 == num2)
+					float fDX = x2 - iNextX;
+					float fDY = y2 - iNextY;
+					float fPrevDX = iPrevX - iNextX;
+					float fPrevDY = iPrevY - iNextY;
+					fPrevSlope = fPrevDX == 0 ? float.MaxValue : fPrevDY / fPrevDX;
+					fSlope = fDX == 0 ? float.MaxValue : fDY / fDX;
+					if (fPrevSlope == fSlope)
 					{
-						bStrtStp = true;
+						bStraight = true;
 					}					
 				}
-				if (!bStrtStp)
+				if (!bStraight)
 				{
 					if (sPath != "")
 					{
@@ -1285,8 +1285,8 @@ namespace Map
 		{
 			bool bReject = true;
 			string sPath = "";
-			float num2 = 0;
-			float num3 = 0;
+			float fPrevSlope = 0;
+			float fSlope = 0;
 			// Points inside the extent map to zero or more, so the -100 start never matches the
 			// first point and it is always kept.
 			int iPrevX = -100;
@@ -1310,7 +1310,7 @@ namespace Map
 			}
 			for (int i=0; i < lstPoints.Count; i++)
 			{
-				bool bStrtStp = false;
+				bool bStraight = false;
 				int[] coords = (int[])lstPoints[i];
 				int x2 = coords[0];
 				int y2 = coords[1];
@@ -1324,21 +1324,21 @@ namespace Map
 					iPrevY = coordsp[1];
 					int iNextX = coordsn[0];
 					int iNextY = coordsn[1];
-					float num5 = x2 - iNextX;
-					float num6 = y2 - iNextY;
-					float num7 = iPrevX - iNextX;
-					float num8 = iPrevY - iNextY;
+					float fDX = x2 - iNextX;
+					float fDY = y2 - iNextY;
+					float fPrevDX = iPrevX - iNextX;
+					float fPrevDY = iPrevY - iNextY;
 					// Signed slopes to the next point are compared, with float.MaxValue standing
 					// for a vertical step. For prev (0,0), current (1,1) and next (2,2) both are
 					// 1, so the current point is left out.
-					num2 = num7 == 0 ? float.MaxValue : num8 / num7;
-					num3 = num5 == 0 ? float.MaxValue : num6 / num5;
-					if (num2 == num3)
+					fPrevSlope = fPrevDX == 0 ? float.MaxValue : fPrevDY / fPrevDX;
+					fSlope = fDX == 0 ? float.MaxValue : fDY / fDX;
+					if (fPrevSlope == fSlope)
 					{
-						bStrtStp = true;
+						bStraight = true;
 					}					
 				}
-				if (!bStrtStp)
+				if (!bStraight)
 				{
 					// bReject clears only when a second point is appended. A ring that collapses
 					// to one pixel yields "", and the caller leaves it out.
