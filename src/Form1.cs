@@ -972,8 +972,8 @@ namespace Map
 		/// </summary>
 		public string GetMercatorPolyXml()
 		{
-            double d1 = Convert.ToDouble(txtWidth.Text);
-            double d2 = Convert.ToDouble(txtHeight.Text);
+            double dWidth = Convert.ToDouble(txtWidth.Text);
+            double dHeight = Convert.ToDouble(txtHeight.Text);
 
             Projection p = new Projection(cboProjection.SelectedIndex);
             Point pMin = p.DegreesToMeters(m_Extent.MinimumX, m_Extent.MinimumY);
@@ -983,17 +983,17 @@ namespace Map
 			double dXtntH = Math.Abs(pMax.Y - pMin.Y);
 			double dMinX = Math.Min(pMax.X, pMin.X);
 			double dMinY = Math.Min(pMax.Y, pMin.Y);
-			double dScale = d1/dXtntW;
+			double dScale = dWidth/dXtntW;
 			double dOW = 0, dOH = 0;
-            if (dXtntH * dScale > d2)
+            if (dXtntH * dScale > dHeight)
             {
-                dScale = d2 / dXtntH;
+                dScale = dHeight / dXtntH;
 				dOW = dXtntW * dScale;
-				dOH = d2;
+				dOH = dHeight;
             }
             else
             {
-				dOW = d1;
+				dOW = dWidth;
 				dOH = dXtntH * dScale;
             }
 			int iOutputWidth = (int)Math.Ceiling(dOW);
@@ -1012,13 +1012,13 @@ namespace Map
             double dExtentProportion = iExtentWidth/iExtentHeight;
             if (iOutputWidth > (iOutputHeight * dExtentProportion))
             {
-                iScaleX = Convert.ToDouble(iOutputHeight * dExtentProportion) / iExtentWidth;
-                iScaleY = Convert.ToDouble(iOutputHeight) / iExtentHeight;
+                iScaleX = iOutputHeight * dExtentProportion / iExtentWidth;
+                iScaleY = iOutputHeight / iExtentHeight;
             }
             else
             {
-                iScaleX = Convert.ToDouble(iOutputWidth) / iExtentWidth;
-                iScaleY = Convert.ToDouble(iOutputHeight) / iExtentHeight;
+                iScaleX = iOutputWidth / iExtentWidth;
+                iScaleY = iOutputHeight / iExtentHeight;
             }
 
             Hashtable hPaths = new Hashtable();
@@ -1160,25 +1160,25 @@ namespace Map
 		/// </summary>
 		public string GetPolyXml()
 		{
-            double d1 = Convert.ToDouble(txtWidth.Text);
-            double d2 = Convert.ToDouble(txtHeight.Text);
-			double iOutputWidth = 0, iOutputHeight = 0;
+            double dWidth = Convert.ToDouble(txtWidth.Text);
+            double dHeight = Convert.ToDouble(txtHeight.Text);
+			double dOW = 0, dOH = 0;
 
-            double i1 = d1 / m_Extent.Width;
-            if (m_Extent.Height * i1 > d2)
+            double dScale = dWidth / m_Extent.Width;
+            if (m_Extent.Height * dScale > dHeight)
             {
-                i1 = d2 / m_Extent.Height;
-                iOutputWidth = m_Extent.Width * i1;
-                iOutputHeight = d2;
+                dScale = dHeight / m_Extent.Height;
+                dOW = m_Extent.Width * dScale;
+                dOH = dHeight;
             }
             else
             {
-                iOutputHeight = m_Extent.Height * i1;
-                iOutputWidth = d1;
+                dOH = m_Extent.Height * dScale;
+                dOW = dWidth;
             }
-			int iw = (int)Math.Ceiling(iOutputWidth);
-            int ih = (int)Math.Ceiling(iOutputHeight);
-            return GetPolyXml(iw, ih);
+			int iOutputWidth = (int)Math.Ceiling(dOW);
+            int iOutputHeight = (int)Math.Ceiling(dOH);
+            return GetPolyXml(iOutputWidth, iOutputHeight);
         }
 		/// <summary>
 		/// Builds one entity element per shape record. Shape i is paired with DBF row i, so both
@@ -1198,13 +1198,13 @@ namespace Map
             double dExtentProportion = m_Extent.Width / m_Extent.Height;
             if (iOutputWidth > (iOutputHeight * dExtentProportion))
             {
-                iScaleX = Convert.ToDouble(iOutputHeight * dExtentProportion) / m_Extent.Width;
-                iScaleY = Convert.ToDouble(iOutputHeight) / m_Extent.Height;
+                iScaleX = iOutputHeight * dExtentProportion / m_Extent.Width;
+                iScaleY = iOutputHeight / m_Extent.Height;
             }
             else
             {
-                iScaleX = Convert.ToDouble(iOutputWidth) / m_Extent.Width;
-                iScaleY = Convert.ToDouble(iOutputHeight) / m_Extent.Height;
+                iScaleX = iOutputWidth / m_Extent.Width;
+                iScaleY = iOutputHeight / m_Extent.Height;
             }
 
             // Paths are grouped by the value of the name column. Records that share a name get all
