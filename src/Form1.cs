@@ -50,7 +50,7 @@ namespace Map
 		private System.Windows.Forms.TextBox txtHtmlFile;
 		private System.Windows.Forms.Button btnHtmlFile;
 		private System.Windows.Forms.Button btnUrlSave;
-		private System.Windows.Forms.Button txtHtmlSave;
+		private System.Windows.Forms.Button btnHtmlSave;
 		private System.Windows.Forms.Button btnMapEdit;
 		private System.Windows.Forms.Label label5;
 		private System.Windows.Forms.Label label6;
@@ -67,7 +67,7 @@ namespace Map
         private System.Windows.Forms.MenuItem miFile;
         private System.Windows.Forms.MenuItem miOpen;
         private System.Windows.Forms.MenuItem miSave;
-        private System.Windows.Forms.MenuItem muExit;
+        private System.Windows.Forms.MenuItem miExit;
         private System.Windows.Forms.MenuItem miTools;
         private System.Windows.Forms.MenuItem miOptions;
         private System.Windows.Forms.MenuItem miHelp;
@@ -167,7 +167,7 @@ namespace Map
 			this.txtImageFileName3 = new System.Windows.Forms.TextBox();
 			this.label6 = new System.Windows.Forms.Label();
 			this.btnMapEdit = new System.Windows.Forms.Button();
-			this.txtHtmlSave = new System.Windows.Forms.Button();
+			this.btnHtmlSave = new System.Windows.Forms.Button();
 			this.btnHtmlFile = new System.Windows.Forms.Button();
 			this.txtHtmlFile = new System.Windows.Forms.TextBox();
 			this.btnHtmlFilePreview = new System.Windows.Forms.Button();
@@ -177,7 +177,7 @@ namespace Map
 			this.miOpen = new System.Windows.Forms.MenuItem();
 			this.miSave = new System.Windows.Forms.MenuItem();
 			this.menuItem8 = new System.Windows.Forms.MenuItem();
-			this.muExit = new System.Windows.Forms.MenuItem();
+			this.miExit = new System.Windows.Forms.MenuItem();
 			this.miTools = new System.Windows.Forms.MenuItem();
 			this.miOptions = new System.Windows.Forms.MenuItem();
 			this.miHelp = new System.Windows.Forms.MenuItem();
@@ -640,7 +640,7 @@ namespace Map
 			this.groupBox5.Controls.Add(this.txtImageFileName3);
 			this.groupBox5.Controls.Add(this.label6);
 			this.groupBox5.Controls.Add(this.btnMapEdit);
-			this.groupBox5.Controls.Add(this.txtHtmlSave);
+			this.groupBox5.Controls.Add(this.btnHtmlSave);
 			this.groupBox5.Controls.Add(this.btnHtmlFile);
 			this.groupBox5.Controls.Add(this.txtHtmlFile);
 			this.groupBox5.Location = new System.Drawing.Point(8, 8);
@@ -677,15 +677,15 @@ namespace Map
 			this.btnMapEdit.Text = "MapEdit";
 			this.btnMapEdit.Click += new System.EventHandler(this.btnMapEdit_Click);
 			// 
-			// txtHtmlSave
+			// btnHtmlSave
 			// 
-			this.txtHtmlSave.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-			this.txtHtmlSave.Location = new System.Drawing.Point(640, 104);
-			this.txtHtmlSave.Name = "txtHtmlSave";
-			this.txtHtmlSave.Size = new System.Drawing.Size(80, 24);
-			this.txtHtmlSave.TabIndex = 2;
-			this.txtHtmlSave.Text = "Save";
-			this.txtHtmlSave.Click += new System.EventHandler(this.txtHtmlSave_Click);
+			this.btnHtmlSave.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+			this.btnHtmlSave.Location = new System.Drawing.Point(640, 104);
+			this.btnHtmlSave.Name = "btnHtmlSave";
+			this.btnHtmlSave.Size = new System.Drawing.Size(80, 24);
+			this.btnHtmlSave.TabIndex = 2;
+			this.btnHtmlSave.Text = "Save";
+			this.btnHtmlSave.Click += new System.EventHandler(this.btnHtmlSave_Click);
 			// 
 			// btnHtmlFile
 			// 
@@ -727,7 +727,7 @@ namespace Map
 				this.miOpen,
 				this.miSave,
 				this.menuItem8,
-				this.muExit});
+				this.miExit});
 			this.miFile.Text = "&File";
 			// 
 			// miNew
@@ -753,11 +753,11 @@ namespace Map
 			this.menuItem8.Index = 3;
 			this.menuItem8.Text = "-";
 			// 
-			// muExit
+			// miExit
 			// 
-			this.muExit.Index = 4;
-			this.muExit.Text = "&Exit";
-			this.muExit.Click += new System.EventHandler(this.muExit_Click);
+			this.miExit.Index = 4;
+			this.miExit.Text = "&Exit";
+			this.miExit.Click += new System.EventHandler(this.miExit_Click);
 			// 
 			// miTools
 			// 
@@ -1954,7 +1954,7 @@ namespace Map
             }
         }
 
-        private void txtHtmlSave_Click(object sender, System.EventArgs e)
+        private void btnHtmlSave_Click(object sender, System.EventArgs e)
         {
             this.SaveXmlFile();
         }
@@ -1975,7 +1975,7 @@ namespace Map
         {
             this.SaveXmlFile();
         }
-        private void muExit_Click(object sender, System.EventArgs e)
+        private void miExit_Click(object sender, System.EventArgs e)
         {
             Close();
         }

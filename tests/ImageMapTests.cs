@@ -91,12 +91,12 @@ namespace Map.Tests
 		{
 			using (Driver d = new Driver())
 			{
-				d.Click("txtHtmlSave_Click");
+				d.Click("btnHtmlSave_Click");
 				Assert.Equal("There is no map to save.", Assert.Single(d.m_Messages));
 				d.m_Messages.Clear();
 				OpenFile(d);
 				string sSaved = d.File("Out/saved.xml");
-				d.Click("txtHtmlSave_Click", sSaved);
+				d.Click("btnHtmlSave_Click", sSaved);
 				XmlDocument oSaved = new XmlDocument();
 				oSaved.Load(sSaved);
 				Assert.Equal("us.gif", oSaved.SelectSingleNode("//root/image").InnerText);
@@ -104,7 +104,7 @@ namespace Map.Tests
 				Assert.Equal(Driver.m_Image, File.ReadAllBytes(d.File("Out/us.gif")));
 
 				File.Delete(sSaved);
-				d.Click("txtHtmlSave_Click");
+				d.Click("btnHtmlSave_Click");
 				Assert.False(File.Exists(sSaved));
 			}
 		}
