@@ -1434,8 +1434,7 @@ namespace Map
 		/// </summary>
 		private string GetFileNameFromUrl( string sUrl)
 		{
-			int pos = -1;
-			pos = sUrl.LastIndexOf( "/");
+			int pos = sUrl.LastIndexOf( "/");
 			if (pos != -1) sUrl = sUrl.Substring(pos+1);
 			pos = sUrl.IndexOf( "?");
 			if (pos != -1) sUrl = sUrl.Substring(0, pos);
@@ -1450,8 +1449,7 @@ namespace Map
 		/// </summary>
 		private string GetImageUrl( string sUrl, string sFileName)
 		{
-			int pos = -1;
-			pos = sUrl.LastIndexOf( "/");
+			int pos = sUrl.LastIndexOf( "/");
 			if (pos == -1) return "";
 			return new Uri(new Uri(sUrl), sFileName).AbsoluteUri;
 		}
